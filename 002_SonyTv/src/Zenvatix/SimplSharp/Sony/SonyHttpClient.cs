@@ -29,13 +29,23 @@ namespace Zenvatix.SimplSharp.Sony
         private HttpClient _httpClient;
         #endregion
 
+        #region Constructor
+        public SonyHttpClient(string ipAddress, ushort port, string psk)
+        {
+            IpAddress = ipAddress;
+            Port = port;
+            _pSK = psk;
+            _httpClient = new HttpClient();
+        }
+        #endregion
+
         #region Helper Methods
         private string GetUrl(string endPoint)
         {
             if (string.IsNullOrEmpty(endPoint))
-                return $"http://{IpAddress}/sony";
+                return $"http://{IpAddress}:{Port}/sony";
 
-            return $"http://{IpAddress}/sony/{endPoint}";
+            return $"http://{IpAddress}:{Port}/sony/{endPoint}";
         }
 
         #endregion 
@@ -253,7 +263,7 @@ namespace Zenvatix.SimplSharp.Sony
                     {
                         var settings = new JsonSerializerSettings();
                         settings.MissingMemberHandling = MissingMemberHandling.Ignore;
-                        var res = JsonConvert.DeserializeObject<global::SonyTV.ApiResponses.TerminateAppsResponse>(response.ContentString, settings);
+                        var res = JsonConvert.DeserializeObject<TerminateAppsResponse>(response.ContentString, settings);
                         if (res.id == currentId)
                         {
                             returnMsg = "Success Terminating Apps";

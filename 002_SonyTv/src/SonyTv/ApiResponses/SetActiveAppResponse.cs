@@ -1,0 +1,7 @@
+namespace SonyTv.ApiResponses
+{
+    public class SetActiveAppResponse
+    {
+        public int id { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SonyTv.ApiResponses
+{
+    public class TerminateAppsResponse
+    {
+        public int id { get; set; }
+    }
+}
