@@ -76,6 +76,6 @@ public class TvTests : IClassFixture<StandIns>
         var printed = StandIns.Printed(() => checker.CheckLicence("any key"));
 
         Assert.False(checker.GetLicenceState());
-        Assert.Contains("Licence refused by the stand-in licence service", printed);
+        Assert.Contains("the stand-in licence service grants no licence", printed);
     }
 }

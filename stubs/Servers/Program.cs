@@ -113,6 +113,6 @@ public class StandInLicenceService : StandInServer
     protected override (int, string) Answer(HttpListenerRequest request, string body)
     {
         Console.WriteLine($"Licence service: refusing {body}");
-        return (200, "{\"error_code\":\"1\",\"message\":\"Licence refused by the stand-in licence service\"}");
+        return (200, "{\"error_code\":\"1\",\"message\":\"the stand-in licence service grants no licence\"}");
     }
 }
