@@ -9,7 +9,7 @@ namespace Crestron.SimplSharp
     {
         private readonly string _value;
 
-        public SimplSharpString(string value) { _value = value; }
+        private SimplSharpString(string value) { _value = value; }
 
         public static implicit operator SimplSharpString(string value) => new SimplSharpString(value);
         public static implicit operator string(SimplSharpString value) => value?._value;
