@@ -1,4 +1,7 @@
+using System.Linq;
+using System.Reflection;
 using System.Threading;
+using SonyTv.ApiResponses;
 using UserModule_SONY_TV_APP_LAUNCHER__ZENVATIX__V3_0;
 using Xunit;
 
@@ -21,6 +24,22 @@ public class ModuleTests : IClassFixture<StandIns>
         Assert.Equal(0, _module.m_AnalogOutputList[0].Value); // APPCOUNT#
         Assert.Contains("GetApps: Not sending command - Licence is invalid", printed);
         Assert.DoesNotContain("TV:", printed);
+    }
+
+    [Fact]
+    public void ListsNoMoreAppsThanItHasOutputsFor()
+    {
+        // The list a licensed GetApps leaves behind, as the TV's 51 apps.
+        var tv = typeof(UserModuleClass_SONY_TV_APP_LAUNCHER__ZENVATIX__V3_0)
+            .GetField("G_TV", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_module);
+        var apps = Enumerable.Range(1, 51).Select(n => new Application { title = $"App {n}", uri = $"com.example.app{n}" }).ToList();
+        tv.GetType().GetField("apps", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tv, apps);
+
+        var printed = StandIns.Printed(() => Example.Raise(_module, "getapps"));
+
+        Assert.Equal(50, _module.m_AnalogOutputList[0].Value); // APPCOUNT#
+        Assert.Equal("App 50", _module.m_StringOutputList[51].Value); // APPTITLE$[50]
+        Assert.DoesNotContain("Module handler failed", printed);
     }
 
     [Fact]

@@ -89,9 +89,10 @@ namespace UserModule_SONY_TV_APP_LAUNCHER__ZENVATIX__V3_0
         __context__.SourceCodeLine = 161;
         G_TV.GetApps();
         __context__.SourceCodeLine = 163;
-        // The count drives the loop below. A count of 0 runs no pass, and titles and icons from an
-        // earlier listing stay on their outputs because nothing clears them.
-        APPCOUNT__POUND__ .Value = (ushort) (G_TV.AppCount());
+        // The count drives the loop below and is capped at the 50 title and icon outputs. A count
+        // of 0 runs no pass, and titles and icons from an earlier listing stay on their outputs
+        // because nothing clears them.
+        APPCOUNT__POUND__ .Value = (ushort) (Math.Min( G_TV.AppCount(), 50 ));
         __context__.SourceCodeLine = 165;
         ushort __FN_FORSTART_VAL__1 = (ushort) (1);
         ushort __FN_FOREND_VAL__1 = (ushort)APPCOUNT__POUND__  .Value;
