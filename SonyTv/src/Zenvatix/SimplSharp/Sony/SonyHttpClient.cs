@@ -24,7 +24,7 @@ namespace Zenvatix.SimplSharp.Sony
         public ushort Port;
         public string Version = "1.0";
 
-        private string _pSK;
+        private string _psk;
 
         private HttpClient _httpClient;
         #endregion
@@ -34,7 +34,7 @@ namespace Zenvatix.SimplSharp.Sony
         {
             IpAddress = ipAddress;
             Port = port;
-            _pSK = psk;
+            _psk = psk;
             _httpClient = new HttpClient();
         }
         #endregion
@@ -72,7 +72,7 @@ namespace Zenvatix.SimplSharp.Sony
             request.Url = new UrlParser(GetUrl(endPoint));
             request.RequestType = RequestType.Post;
             // The pre-shared key header is what authenticates the request with the television.
-            request.Header.AddHeader(new HttpHeader("X-Auth-PSK", this._pSK));
+            request.Header.AddHeader(new HttpHeader("X-Auth-PSK", this._psk));
             // The id in this body must come back in the reply, or the result is discarded.
             request.ContentString = "{\"method\": \"getApplicationList\"," +
                     $"\"id\": {currentId}," +
@@ -153,7 +153,7 @@ namespace Zenvatix.SimplSharp.Sony
             var request = new HttpClientRequest();
             request.Url = new UrlParser(GetUrl(endPoint));
             request.RequestType = RequestType.Post;
-            request.Header.AddHeader(new HttpHeader("X-Auth-PSK", this._pSK));
+            request.Header.AddHeader(new HttpHeader("X-Auth-PSK", this._psk));
             request.ContentString = "{\"method\": \"setActiveApp\"," +
                     $"\"id\": {currentId}," +
                     $"\"params\": [{{\"uri\": {JsonConvert.ToString(appUri)}}}]," +
@@ -228,7 +228,7 @@ namespace Zenvatix.SimplSharp.Sony
             var request = new HttpClientRequest();
             request.Url = new UrlParser(GetUrl(endPoint));
             request.RequestType = RequestType.Post;
-            request.Header.AddHeader(new HttpHeader("X-Auth-PSK", this._pSK));
+            request.Header.AddHeader(new HttpHeader("X-Auth-PSK", this._psk));
             request.ContentString = "{\"method\": \"terminateApps\"," +
                     $"\"id\": {currentId}," +
                     "\"params\": []," +
@@ -315,14 +315,13 @@ namespace Zenvatix.SimplSharp.Sony
                 {
                     // Echoes the raw error body to the console before parsing.
                     CrestronConsole.PrintLine(content);
-                    var content1 = content;
                     var settings = new JsonSerializerSettings();
                     settings.MissingMemberHandling = MissingMemberHandling.Ignore;
-                    ErrorResponse toke = JsonConvert.DeserializeObject<ErrorResponse>(content1, settings);
+                    ErrorResponse errorResponse = JsonConvert.DeserializeObject<ErrorResponse>(content, settings);
                     // Expects error as [code, description]. A missing or shorter array throws and
                     // is caught below, so the defaults stay.
-                    errCode = toke.error[0].ToString();
-                    errDesc = toke.error[1].ToString();
+                    errCode = errorResponse.error[0].ToString();
+                    errDesc = errorResponse.error[1].ToString();
 
                     
                 }
