@@ -176,10 +176,7 @@ namespace Zenvatix.SimplSharp.Sony
 
         private void SendResult(string msg, ushort result)
         {
-            // Copies the delegate so a concurrent unassignment cannot null it between the check
-            // and the call.
-            CommandResultDelegate handler = CommandResult;
-            handler?.Invoke(msg, result);
+            CommandResult?.Invoke(msg, result);
         }
 
 
@@ -198,10 +195,9 @@ namespace Zenvatix.SimplSharp.Sony
 
         public int AppCount()
         {
-            if ((apps != null))
+            if (apps != null)
             {
-                var count = apps.Count;
-                return count;
+                return apps.Count;
             }
             return 0;
         }
